@@ -1,0 +1,7 @@
+namespace Dravotra.Utilisateurs.Models.Entities;
+
+public enum EDravotraTool
+{
+    Notifications,
+    Utilisateurs
+}

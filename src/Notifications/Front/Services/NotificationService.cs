@@ -26,7 +26,7 @@ public class NotificationService : INotificationService
 
     private readonly string _dravotraServerUrl;
 
-    public NotificationService(System.Net.Http.HttpClient httpClient)
+    public NotificationService(HttpClient httpClient)
     {
         _client = httpClient;
         // The base URL is read once here, so it must be set in the config before this service is

@@ -21,9 +21,6 @@ public class NotificationService : INotificationService
     // ReSharper disable once InconsistentNaming
     private HttpClient _client;
 
-
-
-
     private readonly string _dravotraServerUrl;
 
     public NotificationService(HttpClient httpClient)
@@ -33,7 +30,6 @@ public class NotificationService : INotificationService
         // constructed; later changes are not seen.
         _dravotraServerUrl = DravotraNotificationsConfig.ServerBaseUri;
     }
-
 
     /// <summary>
     /// Headers from the principal are added only when one is passed; otherwise the request relies
@@ -57,7 +53,6 @@ public class NotificationService : INotificationService
         await _client.SendAsync(requestMessage);
     }
 
-
     public async Task DeleteNotif(string idNotification, string? identifiant = null)
     {
         // A non-blank identifier means asking for another user's data, which this client refuses;
@@ -80,8 +75,6 @@ public class NotificationService : INotificationService
 
     public async Task<MessageData?> GetNotif(string idNotification)
     {
-
-
         var url = GetBasePathController().Combine("GetNotif");
         var parameters = new Dictionary<string, object?>();
 
@@ -101,7 +94,7 @@ public class NotificationService : INotificationService
         if (!String.IsNullOrWhiteSpace(identifiant))
             throw new NotSupportedException("On ne peut récupérer les informations de l'utilisateur connecté");
 
-        var url = GetBasePathController().Combine("GetToolNotif") ;
+        var url = GetBasePathController().Combine("GetToolNotif");
         var parameters = new Dictionary<string, object?>();
 
         // The enum value is passed as a URL parameter; its serialisation is left to the request
@@ -127,7 +120,6 @@ public class NotificationService : INotificationService
 
         parameters["idAgence"] = idAgence;
 
-
         var requestMessage = await RequestBuilder.Create()
             .SetUrl(url).SetMethod(HttpMethod.Get).SetUrlParameters(parameters).Build();
 
@@ -149,7 +141,6 @@ public class NotificationService : INotificationService
 
         parameters["tool"] = tool;
 
-
         var requestMessage = await RequestBuilder.Create()
             .SetUrl(url).SetMethod(HttpMethod.Patch).SetUrlParameters(parameters).Build();
 
@@ -168,7 +159,6 @@ public class NotificationService : INotificationService
             throw new NotSupportedException("On ne peut récupérer les informations de l'utilisateur connecté");
 
         var url = GetBasePathController().Combine("SetUserAllToRead");
-
 
         var requestMessage = await RequestBuilder.Create()
             .SetUrl(url).SetMethod(HttpMethod.Patch).Build();
@@ -203,7 +193,6 @@ public class NotificationService : INotificationService
 
         var url = GetBasePathController().Combine("HasNewNotif");
 
-
         var requestMessage = await RequestBuilder.Create()
             .SetUrl(url).SetMethod(HttpMethod.Get).Build();
 
@@ -211,7 +200,7 @@ public class NotificationService : INotificationService
 
         // Boolean.Parse throws unless the body is exactly "true" or "false" (case-insensitive,
         // surrounding whitespace allowed), for instance if the server returns an error page.
-        return Boolean.Parse(await(await _client.SendAsync(requestMessage)).ReadContentAsString());
+        return Boolean.Parse(await (await _client.SendAsync(requestMessage)).ReadContentAsString());
     }
 
     Uri GetBasePathController()
